@@ -18,7 +18,7 @@ namespace Garvovex.Proto {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public static pbr::MessageDescriptor Descriptor {
-      get { return global::Garvovex.Proto.ConnectorReflection.Descriptor.MessageTypes[13]; }
+      get { return global::Garvovex.Proto.ConnectorReflection.Descriptor.MessageTypes[9]; }
     }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]

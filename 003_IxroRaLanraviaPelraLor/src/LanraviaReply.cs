@@ -4,11 +4,6 @@ using System.Xml;
 namespace IxroRa.Lanravia.PelraLor
 {
     /// <summary>
-    /// Defines the result values used for LANRAVIA commands that can be sent from the LANRAVIA server.
-    /// </summary>
-    public enum LanraviaResult { LANRAVIA_OK, LANRAVIA_PIPE_ERROR, LANRAVIA_TERMINATED_BY_PEER, LANRAVIA_UNEXPECTED_COMMAND, LANRAVIA_SYNTAX_ERROR, LANRAVIA_MEMORY_ERROR, LANRAVIA_CANCEL, LANRAVIA_HANDLE_NOT_FOUND, LANRAVIA_FIELD_SELECTION_NOT_SATISFIED, LANRAVIA_BAD_OPERATOR, LANRAVIA_BAD_OPERAND, LANRAVIA_UNKNOWN_ERROR, LANRAVIA_UNSUPPORTED_COMMAND }
-
-    /// <summary>
     /// Defines a messaging format for the results from a server operation. The message format is defined (by the base class) as
     /// a <see cref="LanraviaResult">result value</see> combined with an optional <see cref="string"/> enclosed in the messaging
     /// base elements.
