@@ -6,6 +6,7 @@ using System.Runtime;
 using System.Threading;
 
 using Autofac;
+using Autofac.Features.AttributeFilters;
 using Autofac.Features.ResolveAnything;
 using log4net;
 using Garvovex.Connectors.Rest;
@@ -117,7 +118,7 @@ namespace QvRestConnector
             ILog loggerRest = LogManager.GetLogger(repoName, "RST");
 
             LoggingService.RepositoryName = repoName;
-            LanraviaLogger.Configure(loggerLanravia, pipeName, putWindowsEventLogAppenders: false, logToConsole: false);
+            LanraviaLogger.Configure(loggerLanravia, pipeName);
             SdkLogger.Configure(loggerSdk, pipeName, putWindowsEventLogAppenders: false);
             RestLogger.Configure(loggerRest, pipeName, putWindowsEventLogAppenders: false, logStartupAtInfo: true);
 

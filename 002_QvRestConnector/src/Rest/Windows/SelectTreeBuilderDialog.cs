@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Garvovex.Connectors.SDK.Common.Windows.Select;
+
+namespace Garvovex.Connectors.Rest.Windows
+{
+    /// <summary>
+    /// A tree of the view model's tables whose fields are check boxes. OK hands the checked fields
+    /// to the view model and closes with true; Cancel closes with false.
+    /// </summary>
+    public class SelectTreeBuilderDialog : Window
+    {
+        public SelectTreeBuilderDialog(SelectTreeDialogViewModel viewModel)
+        {
+            ViewModel = viewModel;
+            Title = viewModel.Title;
+        }
+
+        public SelectTreeDialogViewModel ViewModel { get; }
+
+        /// <summary>
+        /// Builds the tree from ViewModel.Tables, which are set only after the container made the window.
+        /// </summary>
+        public bool? ShowTree()
+        {
+            var tree = new TreeView();
+            var boxes = new List<KeyValuePair<CheckBox, System.Action>>();
+            foreach (var table in ViewModel.Tables)
+            {
+                var item = new TreeViewItem { Header = table.TableName };
+                foreach (var field in table.Fields)
+                {
+                    var box = new CheckBox { Content = field.FieldName };
+                    boxes.Add(new KeyValuePair<CheckBox, System.Action>(box, () => ViewModel.Check(table, field)));
+                    item.Items.Add(box);
+                }
+                tree.Items.Add(item);
+            }
+
+            var ok = new Button { Content = "OK", IsDefault = true };
+            ok.Click += (sender, e) =>
+            {
+                foreach (var box in boxes.Where(b => b.Key.IsChecked == true))
+                {
+                    box.Value();
+                }
+                DialogResult = true;
+            };
+
+            var panel = new StackPanel();
+            panel.Children.Add(tree);
+            panel.Children.Add(ok);
+            panel.Children.Add(new Button { Content = "Cancel", IsCancel = true });
+            Content = panel;
+            return ShowDialog();
+        }
+    }
+}
