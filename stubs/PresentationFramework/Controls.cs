@@ -18,7 +18,10 @@ namespace System.Windows.Controls
 
         public bool IsCancel { get; set; }
 
+        // Only a user's click raises it, and nobody clicks here.
+#pragma warning disable CS0067
         public event RoutedEventHandler Click;
+#pragma warning restore CS0067
     }
 
     public class CheckBox : ContentControl

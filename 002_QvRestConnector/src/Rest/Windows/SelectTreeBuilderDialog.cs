@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -26,14 +27,14 @@ namespace Garvovex.Connectors.Rest.Windows
         public bool? ShowTree()
         {
             var tree = new TreeView();
-            var boxes = new List<KeyValuePair<CheckBox, System.Action>>();
+            var checks = new Dictionary<CheckBox, Action>();
             foreach (var table in ViewModel.Tables)
             {
                 var item = new TreeViewItem { Header = table.TableName };
                 foreach (var field in table.Fields)
                 {
                     var box = new CheckBox { Content = field.FieldName };
-                    boxes.Add(new KeyValuePair<CheckBox, System.Action>(box, () => ViewModel.Check(table, field)));
+                    checks.Add(box, () => ViewModel.Check(table, field));
                     item.Items.Add(box);
                 }
                 tree.Items.Add(item);
@@ -42,9 +43,9 @@ namespace Garvovex.Connectors.Rest.Windows
             var ok = new Button { Content = "OK", IsDefault = true };
             ok.Click += (sender, e) =>
             {
-                foreach (var box in boxes.Where(b => b.Key.IsChecked == true))
+                foreach (var check in checks.Where(c => c.Key.IsChecked == true))
                 {
-                    box.Value();
+                    check.Value();
                 }
                 DialogResult = true;
             };
