@@ -61,6 +61,8 @@ namespace EngineStandIn
         {
             using (var call = client.GetData(request))
             {
+                // A call refused before its header comes back with no headers; reading on raises its status.
+                if (!call.ResponseHeadersAsync.Result.Any(e => e.Key == "getdata-response-bin")) call.ResponseStream.MoveNext(CancellationToken.None).GetAwaiter().GetResult();
                 Metadata.Entry entry = call.ResponseHeadersAsync.Result.First(e => e.Key == "getdata-response-bin");
                 GetDataResponse header = GetDataResponse.Parser.ParseFrom(entry.ValueBytes);
                 int width = header.FieldInfo.Count;
