@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Garvovex.Connectors.SDK.Common.Factories;
 using Garvovex.Connectors.SDK.Common.JSON;
 using Garvovex.Connectors.SDK.Common.Logging;
 using Garvovex.Connectors.SDK.Common.Metadata;
 using Garvovex.Connectors.SDK.Common.Windows;
+using Garvovex.Proto;
 using IxroRa.Lanravia.PelraLor;
 
 namespace Garvovex.Connectors.SDK.Common
@@ -86,9 +88,32 @@ namespace Garvovex.Connectors.SDK.Common
             }
         }
 
+        /// <summary>
+        /// Arguments port=N [maxActiveReloads=N] [fileTransferAboveMaxAllowance=N]. Serves until
+        /// Ctrl+C (SIGINT under Mono), then lets running calls finish before stopping.
+        /// </summary>
         private int RunGrpc(Dictionary<string, string> additionalArgs)
         {
-            throw new NotSupportedException("The gRPC mode is not available yet.");
+            var config = new GrpcConfigInfo
+            {
+                Port = int.Parse(Argument(additionalArgs, "port")),
+                MaxActiveReloads = int.Parse(Argument(additionalArgs, "maxActiveReloads") ?? "0"),
+                FileTransferAboveMaxAllowance = int.Parse(Argument(additionalArgs, "fileTransferAboveMaxAllowance") ?? "0")
+            };
+            ConnectorMetadata metadata = _metadataService.Metadata;
+            var host = new GrpcHost(config, this, new MetaInfo { Name = metadata.Name ?? "", Version = metadata.Version ?? "", Developer = metadata.Developer ?? "" });
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            host.Start();
+            Console.WriteLine("Serving gRPC on 127.0.0.1:" + host.Port + "; Ctrl+C stops.");
+            stop.Wait();
+            host.ShutdownAsync().Wait();
+            SdkLogger.Info("gRPC host stopped");
+            return 0;
         }
 
         private static string Argument(Dictionary<string, string> args, string name)
