@@ -42,7 +42,7 @@ namespace FileHosting
 
         private static async Task RunClient(HostedDrive.HostedDriveClient client)
         {
-            Console.WriteLine("Capabilities: " + client.GetCapabilities(new CapabilitiesRequest()));
+            Console.WriteLine("Supports random read: " + client.GetCapabilities(new CapabilitiesRequest()).SupportsRandomRead);
 
             byte[] content = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Range(1, 2000).Select(i => "line " + i + "\n")));
             using (var upload = client.Upload())
