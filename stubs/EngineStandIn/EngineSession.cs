@@ -39,10 +39,14 @@ namespace EngineStandIn
                 info.EnvironmentVariables[pair.Key] = pair.Value;
             }
             session._process = Process.Start(info);
-            if (!session._pipe.WaitForConnectionAsync().Wait(WaitMilliseconds))
+            Task connecting = session._pipe.WaitForConnectionAsync();
+            for (int waited = 0; !connecting.Wait(100); waited += 100)
             {
-                session.Dispose();
-                throw new TimeoutException("The connector did not connect to " + pipeName);
+                if (session._process.HasExited || waited > WaitMilliseconds)
+                {
+                    session.Dispose();
+                    throw new TimeoutException("The connector exited or did not connect to " + pipeName);
+                }
             }
             return session;
         }

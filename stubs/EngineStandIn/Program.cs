@@ -53,7 +53,7 @@ namespace EngineStandIn
                     parts[0] = space < 0 ? "" : parts[0].Substring(space + 1).Trim();
                     var command = (LanraviaCommand)Enum.Parse(typeof(LanraviaCommand), "LANRAVIA_" + name, true);
                     string[] parameters = space < 0 && parts.Length == 1 ? new string[0] : parts;
-                    Console.WriteLine("> {0} {1}", name, string.Join(" | ", parameters));
+                    Console.WriteLine(("> " + name + " " + string.Join(" | ", parameters)).TrimEnd());
 
                     DecodedTable table = null;
                     LanraviaReply reply = command == LanraviaCommand.LANRAVIA_EXECUTE
