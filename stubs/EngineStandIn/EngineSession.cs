@@ -23,6 +23,8 @@ namespace EngineStandIn
         private NamedPipeServerStream _pipe;
         private Process _process;
 
+        public string PipeName { get; private set; }
+
         /// <summary>
         /// Creates the command pipe and starts the connector with the arguments "0 pipeName"
         /// (through mono when this runs under Mono); env adds environment variables.
@@ -30,7 +32,7 @@ namespace EngineStandIn
         public static EngineSession Start(string connectorExe, IDictionary<string, string> env = null)
         {
             string pipeName = "engine_" + Guid.NewGuid().ToString("N");
-            var session = new EngineSession { _pipe = new NamedPipeServerStream(pipeName) };
+            var session = new EngineSession { PipeName = pipeName, _pipe = new NamedPipeServerStream(pipeName) };
             bool mono = Type.GetType("Mono.Runtime") != null;
             string args = "0 " + pipeName;
             var info = new ProcessStartInfo(mono ? "mono" : connectorExe, mono ? "\"" + connectorExe + "\" " + args : args) { UseShellExecute = false };
