@@ -7,8 +7,6 @@ using Garvovex.Proto;
 using Google.Protobuf;
 using Grpc.Core;
 using Grpc.Health.V1;
-using IxroRa.Lanravia.PelraLor.Logging;
-using log4net;
 using Xunit;
 
 namespace IxroRa.Lanravia.PelraLor.Tests
@@ -25,7 +23,7 @@ namespace IxroRa.Lanravia.PelraLor.Tests
 
         public GrpcHostTests()
         {
-            LanraviaLogger.Configure(LogManager.GetLogger(typeof(GrpcHostTests)), "test", isTestRun: true);
+            TestLog.Ensure();
             Directory.CreateDirectory(_folder);
             _host = new GrpcHost(new GrpcConfigInfo { MaxActiveReloads = 1 }, fileHostingProvider: new FolderFileHostingProvider(_folder));
             _host.Start();
