@@ -191,12 +191,9 @@ namespace IxroRa.Lanravia.PelraLor
                 throw new LanraviaMalformedPacketException(msg);
             }
 
-            int terminator = -1;
-            while (terminator == -1)
-            {
-                terminator = pipeStream.ReadByte();
-            }
-            // Any byte other than the zero terminator rejects the packet.
+            int terminator = pipeStream.ReadByte();
+            // Any byte other than the zero terminator, or the end of the stream (-1), rejects the
+            // packet.
             if (terminator != 0)
             {
                 const string msg = "Pipe did not contain a well-formed packet.";

@@ -79,9 +79,12 @@ namespace IxroRa.Lanravia.PelraLor.Tests
         [InlineData(5, "<a/>", 1)]      // wrong terminator
         [InlineData(4, "<a>", 0)]       // bad XML
         [InlineData(50, "<a/>", -1)]    // peer closed mid-packet
+        [InlineData(5, "<a/>", -1)]     // peer closed before the terminator
         public void MalformedPacketsAreRejected(int length, string body, int terminator)
         {
-            Assert.Throws<LanraviaMalformedPacketException>(() => ReadPacket(length, Encoding.UTF8.GetBytes(body), terminator));
+            Task<XmlDocument> read = Task.Run(() => ReadPacket(length, Encoding.UTF8.GetBytes(body), terminator));
+            Assert.True(((IAsyncResult)read).AsyncWaitHandle.WaitOne(10000), "ReadPacket did not return.");
+            Assert.IsType<LanraviaMalformedPacketException>(read.Exception?.InnerException);
         }
 
         [Theory]
