@@ -237,52 +237,65 @@ namespace IxroRa.Lanravia.PelraLor
 
 			long streamDataSize = -1;
     
-			// Prefix checks are case-insensitive and come before SELECT parsing, so any query
-			// starting with "tables" or "columns" is treated as a list request.
-			if ( query.StartsWith( "TABLES", StringComparison.InvariantCultureIgnoreCase ) )
+			try
 			{
-				TransmitTablesList( dataPipe, engineCallContext );
-				return streamDataSize;
-			}
+				// Prefix checks are case-insensitive and come before SELECT parsing, so any query
+				// starting with "tables" or "columns" is treated as a list request.
+				if ( query.StartsWith( "TABLES", StringComparison.InvariantCultureIgnoreCase ) )
+				{
+					TransmitTablesList( dataPipe, engineCallContext );
+					return streamDataSize;
+				}
 
-			if ( query.StartsWith( "COLUMNS", StringComparison.InvariantCultureIgnoreCase ) )
-			{
-				Dictionary<string, string> parameterDictionary = ParseConnectionString(extraParamters ?? "", AddParameterDelegate);
-				TransmitColumnsList( dataPipe, parameterDictionary, onError, engineCallContext );
-				return streamDataSize;
-			}
-    
-			LanraviaDataTable lanraviaDataTable = ExtractQuery( query, MTables, engineCallContext );
-			bool isStreamed = lanraviaDataTable is LanraviaStreamingDataTable;
-			// Streaming tables skip the header here; their header and rows are written by
-			// WriteStreamDatatoStream.
-			if ( lanraviaDataTable != null && !isStreamed )
-			{
-				TransmitTableHeader( lanraviaDataTable, pipeStream );
-			}
-    
-			InternalExecuteDelegate action = InternalExecute;
-			string errMsg = null;
-			if(isStreamed) {
-				try
+				if ( query.StartsWith( "COLUMNS", StringComparison.InvariantCultureIgnoreCase ) )
 				{
-					streamDataSize = GetDataStreamSize(lanraviaDataTable as LanraviaStreamingDataTable, engineCallContext);
+					Dictionary<string, string> parameterDictionary = ParseConnectionString(extraParamters ?? "", AddParameterDelegate);
+					TransmitColumnsList( dataPipe, parameterDictionary, onError, engineCallContext );
+					return streamDataSize;
 				}
-				catch (Exception e)
+    
+				LanraviaDataTable lanraviaDataTable = ExtractQuery( query, MTables, engineCallContext );
+				bool isStreamed = lanraviaDataTable is LanraviaStreamingDataTable;
+				// Streaming tables skip the header here; their header and rows are written by
+				// WriteStreamDatatoStream.
+				if ( lanraviaDataTable != null && !isStreamed )
 				{
-					errMsg = e.Message;
-					streamDataSize = 0;
-					LanraviaLogger.Error("Error retrieving data stream size", engineCallContext, e);
-					onError(new ApplicationException(e.Message, e));
+					TransmitTableHeader( lanraviaDataTable, pipeStream );
+				}
+    
+				InternalExecuteDelegate action = InternalExecute;
+				string errMsg = null;
+				if(isStreamed) {
+					try
+					{
+						streamDataSize = GetDataStreamSize(lanraviaDataTable as LanraviaStreamingDataTable, engineCallContext);
+					}
+					catch (Exception e)
+					{
+						errMsg = e.Message;
+						streamDataSize = 0;
+						LanraviaLogger.Error("Error retrieving data stream size", engineCallContext, e);
+						onError(new ApplicationException(e.Message, e));
+					}
+				}
+				// When the stream size lookup failed the error is already reported, no rows are
+				// sent and the data pipe is closed; the return value is then 0.
+				if (errMsg == null)
+				{
+					// Rows are written on a thread-pool thread, so Execute returns the size before the
+					// pipe is filled; the callback calls EndInvoke to end the call.
+					action.BeginInvoke(dataPipe, lanraviaDataTable, onError, clearMExecuteError, engineCallContext, InternalExecuteCallback, action);
+				}
+				else
+				{
+					dataPipe.Dispose();
 				}
 			}
-			// When the stream size lookup failed the error is already reported and no rows are
-			// sent; the return value is then 0.
-			if (errMsg == null)
+			catch ( Exception )
 			{
-				// Rows are written on a thread-pool thread, so Execute returns the size before the
-				// pipe is filled; the callback calls EndInvoke to end the call.
-				action.BeginInvoke(dataPipe, lanraviaDataTable, onError, clearMExecuteError, engineCallContext, InternalExecuteCallback, action);
+				// A call that throws closes the data pipe, so the engine is not left waiting on it.
+				dataPipe.Dispose();
+				throw;
 			}
 			return streamDataSize;
 		}
@@ -579,12 +592,16 @@ namespace IxroRa.Lanravia.PelraLor
 
 			var listMethod = new Action<DataPipe, string, Action<Exception>, EngineCallContext>(InternalTransmitColumnsList);
 			
-			// The indexer throws KeyNotFoundException when TABLE_NAME is missing, so the null
-			// check only covers a present key with a null value.
+			// The indexer throws KeyNotFoundException when TABLE_NAME is missing, and Execute then
+			// closes the data pipe; a present key with a null value closes it here.
 			var tableName = extraParameters["TABLE_NAME"];
 			if (tableName != null)
 			{
 				listMethod.BeginInvoke(dataPipe, tableName, onError, engineCallContext, InternalTransmitColumnsListCallback, listMethod);
+			}
+			else
+			{
+				dataPipe.Dispose();
 			}
 	    }
 
