@@ -129,7 +129,7 @@ namespace IxroRa.Lanravia.PelraLor
             try
             {
                 connection.Init();
-                connection.MParameters = LanraviaConnection.ParseConnectionString(connectionInfo.ConnectionString + ";UserId=" + connectionInfo.User + ";Password=" + connectionInfo.Password + ";");
+                connection.MParameters = LanraviaConnection.ParseConnectionString(connectionInfo.ConnectionString + (string.IsNullOrEmpty(connectionInfo.User) ? "" : ";UserId=" + connectionInfo.User + ";Password=" + connectionInfo.Password + ";"));
                 return Task.FromResult(new GenericCommandResponse { Data = _server.HandleJsonRequest(request.Method, request.Parameters.ToArray(), connection) });
             }
             catch (Exception ex)
@@ -223,8 +223,9 @@ namespace IxroRa.Lanravia.PelraLor
                             workingSet.AddIntValue(value.SByte);
                             break;
                         default:
-                            // Dates sent as text use the same sortable form as the pipe's data stream.
-                            string text = fields[i].FieldFormat.Type == FieldAttrType.DATE ? value.DateTime.ToString("s", CultureInfo.InvariantCulture) : value.Text;
+                            // Dates sent as text use the same sortable form as the pipe's data stream,
+                            // and null text is empty text there too.
+                            string text = fields[i].FieldFormat.Type == FieldAttrType.DATE ? value.DateTime.ToString("s", CultureInfo.InvariantCulture) : value.Text ?? "";
                             workingSet.AddCodeIndex(BucketIndex(strings, chunk.StringBucket, text), -1);
                             break;
                     }

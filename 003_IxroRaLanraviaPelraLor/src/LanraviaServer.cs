@@ -92,10 +92,12 @@ namespace IxroRa.Lanravia.PelraLor
                     LanraviaRequest request = this.GetRequest(engineCallContext);
 
                     // GetRequest returns null only after the pipe failed or a packet was rejected,
-                    // and it has already logged the cause.
+                    // and it has already logged the cause and sent the reply. No reply is left for
+                    // the finally block to send.
                     if (request == null)
                     {
                         LanraviaLogger.Warn("REQUEST WAS NULL! TERMINATING");
+                        reply = null;
                         break;
                     }
                     // Refreshed so that the reply sent in finally, and the next read, are logged
@@ -114,6 +116,7 @@ namespace IxroRa.Lanravia.PelraLor
                 finally
                 {
                     // Whatever happens other than an unrecoverable error, the loop should attempt to send a reply.
+                    // A null reply sends nothing.
                     this._mPipe.SendReply(reply, engineCallContext);
                 }
             }
@@ -317,22 +320,25 @@ namespace IxroRa.Lanravia.PelraLor
                 return new LanraviaReply(LanraviaResult.LANRAVIA_UNSUPPORTED_COMMAND, null, "LANRAVIA_EDIT_SELECT is not supported.");
             }
 
-            try
-            {
-                _mConnection = this.CreateConnection();
-                _mConnection.Connect(request.Parameters.Length > 0 ? request.Parameters[1] : null, request.Options, this);
-            }
-            catch (Exception)
-            {
-                _mConnection = null;
-                throw;
-            }
+            // The dialog gets a connection of its own, so the one opened by LANRAVIA_CONNECT stays
+            // the session's; this one is disposed once the dialog is closed.
+            LanraviaConnection connection = this.CreateConnection();
+            connection.Connect(request.Parameters.Length > 1 ? request.Parameters[1] : null, request.Options, this);
 
             // The parent window stays disabled while the subclass dialog is open, so the engine
-            // window cannot be used underneath it. BringWindowToFront enables it again.
+            // window cannot be used underneath it. BringWindowToFront enables it again, also when
+            // the dialog throws.
             EnableWindow(MParentWindow, false);
-            string selectStatement = this.CreateSelectStatement(_mConnection);
-            this.BringWindowToFront(MParentWindow);
+            string selectStatement;
+            try
+            {
+                selectStatement = this.CreateSelectStatement(connection);
+            }
+            finally
+            {
+                this.BringWindowToFront(MParentWindow);
+                connection.Dispose();
+            }
 
             // A null or empty statement is taken as the user cancelling.
             return string.IsNullOrEmpty(selectStatement) ? new LanraviaReply(LanraviaResult.LANRAVIA_CANCEL, null, null) : new LanraviaReply(LanraviaResult.LANRAVIA_OK, selectStatement, null);
@@ -342,8 +348,15 @@ namespace IxroRa.Lanravia.PelraLor
         {
             LanraviaLogger.Debug(string.Format("HandleEditConnect, command={0}", request.Command), engineCallContext);
             EnableWindow(MParentWindow, false);
-            string connectString = this.CreateConnectionString();
-            this.BringWindowToFront(MParentWindow);
+            string connectString;
+            try
+            {
+                connectString = this.CreateConnectionString();
+            }
+            finally
+            {
+                this.BringWindowToFront(MParentWindow);
+            }
             // Only null means cancel here. An empty string is returned with LANRAVIA_OK.
             return connectString == null ? new LanraviaReply(LanraviaResult.LANRAVIA_CANCEL, null, null) : new LanraviaReply(LanraviaResult.LANRAVIA_OK, connectString, null);
         }
@@ -428,20 +441,22 @@ namespace IxroRa.Lanravia.PelraLor
                 string result = "";
                 try
                 {
-                    this._mConnection = this.CreateConnection();
-                    this._mConnection.Init();
+                    // The request gets a connection of its own, so the one opened by LANRAVIA_CONNECT
+                    // stays the session's.
+                    LanraviaConnection connection = this.CreateConnection();
+                    connection.Init();
 
                     // method to call is 2nd parameter
                     string method = request.Parameters[1];
 
-                    this.SetupMParametersFromJsonRequest(request);
+                    this.SetupMParametersFromJsonRequest(request, connection);
 
                     // other user parameters start at parameters[5]
                     var userParameters = request.Parameters.Skip(5)
                             .Take(request.Parameters.Length -1).ToArray();
 
-                    result = this.HandleJsonRequest(method, userParameters, this._mConnection);
-                    this._mConnection.Dispose();
+                    result = this.HandleJsonRequest(method, userParameters, connection);
+                    connection.Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -464,14 +479,15 @@ namespace IxroRa.Lanravia.PelraLor
             return new LanraviaReply(LanraviaResult.LANRAVIA_UNSUPPORTED_COMMAND, null, "HandleJsonRequest not supported");
         }
 
-        private void SetupMParametersFromJsonRequest(LanraviaRequest request)
+        private void SetupMParametersFromJsonRequest(LanraviaRequest request, LanraviaConnection connection)
         {
             // Removes the "CUSTOM CONNECT TO" prefix and every double quote, then appends the
             // credentials so ParseConnectionString sees a single string. Example: CUSTOM CONNECT
-            // TO "Server=a" with "u" and "p" gives "Server=a;UserId=u;Password=p;".
+            // TO "Server=a" with "u" and "p" gives "Server=a;UserId=u;Password=p;". With no user id
+            // nothing is appended, so a statement that holds its own is not given them twice.
             string baseConnection = request.Parameters[2].Replace("CUSTOM CONNECT TO", "").Replace("\"", "").Trim();
-            string connectionString = baseConnection + ";UserId=" + request.Parameters[3] + ";Password=" + request.Parameters[4] + ";";
-            this._mConnection.MParameters = LanraviaConnection.ParseConnectionString(connectionString);
+            string connectionString = baseConnection + (string.IsNullOrEmpty(request.Parameters[3]) ? "" : ";UserId=" + request.Parameters[3] + ";Password=" + request.Parameters[4]) + ";";
+            connection.MParameters = LanraviaConnection.ParseConnectionString(connectionString);
         }
 
         /// <summary>
@@ -504,7 +520,9 @@ namespace IxroRa.Lanravia.PelraLor
                 FileStream fileStream = null;
                 try
                 {
-                    fileStream = File.OpenWrite(filepath);
+                    // FileMode.Create truncates an existing file, so no bytes of an earlier, longer
+                    // output are left after the new one.
+                    fileStream = new FileStream(filepath, FileMode.Create, FileAccess.Write);
 
                     var table = this._mConnection.ExtractQuery(query, this._mConnection.MTables, engineCallContext);
                     if (table != null)
@@ -517,17 +535,18 @@ namespace IxroRa.Lanravia.PelraLor
                 }
                 finally
                 {
-                    // Flushed and closed even when extraction throws, so the file handle is
-                    // released before the exception leaves this method.
+                    // Flushed and closed, and the connection disposed and cleared, even when
+                    // extraction throws, so both are released before the exception leaves this
+                    // method.
                     if (fileStream != null)
                     {
                         fileStream.Flush();
                         fileStream.Close();
                     }
+                    this._mConnection.Dispose();
+                    this._mConnection = null;
                 }
             }
-            this._mConnection.Dispose();
-            this._mConnection = null;
             return new LanraviaReply(LanraviaResult.LANRAVIA_OK, null, null);
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using EngineStandIn;
 using IxroRa.Lanravia.PelraLor;
@@ -116,25 +118,65 @@ namespace QvRestConnector.Tests
         [Fact]
         public void JsonRequestGetTablesOverThePipe()
         {
-            LanraviaReply reply = Send(LANRAVIA_GENERIC_COMMAND, "JsonRequest", "getTables", "CUSTOM CONNECT TO \"" + _connector.Connect + "\"", "", "");
-            Assert.Equal(@"{""qTables"":[{""qName"":""root""},{""qName"":""items""}]}", reply.OutputValues.Single());
-            // JsonRequest leaves its own connection as the session's; start the next job afresh.
             Send(LANRAVIA_DISCONNECT);
+            // Credentials in the statement itself, as the connection dialog writes them.
+            LanraviaReply reply = Send(LANRAVIA_GENERIC_COMMAND, "JsonRequest", "getTables", "CUSTOM CONNECT TO \"" + _connector.Connect + ";userid=u;password=p\"", "", "");
+            Assert.Equal(@"{""qTables"":[{""qName"":""root""},{""qName"":""items""}]}", reply.OutputValues.Single());
+            Assert.Equal("Basic dTpw", _connector.Json.Authorization);
+            // The request's own connection does not become the session's.
+            Assert.Equal(LANRAVIA_OK, Send(LANRAVIA_CONNECT, _connector.Connect).Result);
+        }
+
+        [Fact]
+        public void EditSelectEndsInAnErrorHereAndLeavesTheSessionsConnection()
+        {
+            using (var other = new JsonServer(@"[{""a"":1}]"))
+            {
+                // The connection string is parameter 1; the dialog cannot open here (no user32.dll).
+                Assert.Equal(LANRAVIA_UNKNOWN_ERROR, Send(LANRAVIA_EDIT_SELECT, "", "url=" + other.Url).Result);
+                // With one parameter there is no connection string.
+                Assert.Equal("LANRAVIA_UNKNOWN_ERROR: The connection string has no url.", Send(LANRAVIA_EDIT_SELECT, "url=" + other.Url).ErrorMessage);
+            }
+            Assert.Equal(new[] { "root,TABLE", "items,TABLE" }, Rows(Execute("TABLES")));
         }
 
         [Fact]
         public void StandaloneWritesTheSelectedRowsToAFile()
         {
             string file = Path.GetTempFileName();
-            File.Delete(file);
+            // An earlier, longer output in the file is replaced, not overwritten in place.
+            File.WriteAllBytes(file, new byte[4096]);
             var run = System.Diagnostics.Process.Start("mono", string.Format("\"{0}\" -standalone \"connectString={1}\" \"targetPath={2}\" \"query=SELECT title, note FROM items\"", ConnectorProcess.Exe, _connector.Connect, file));
             run.WaitForExit();
             Assert.Equal(0, run.ExitCode);
             using (var stream = File.OpenRead(file))
             {
                 Assert.Equal(new[] { "Apple,fresh", "Bread,(null)" }, Rows(DecodedTable.Read(stream)));
+                Assert.Equal(stream.Length, stream.Position);
             }
             File.Delete(file);
+        }
+
+        [Fact]
+        public void RejectedPacketGetsOnePipeErrorReplyAndEndsTheRun()
+        {
+            string name = "engine_" + Guid.NewGuid().ToString("N");
+            using (var pipe = new NamedPipeServerStream(name))
+            using (var run = System.Diagnostics.Process.Start("mono", string.Format("\"{0}\" 0 {1}", ConnectorProcess.Exe, name)))
+            {
+                pipe.WaitForConnection();
+                // A packet whose terminator is not the zero byte.
+                pipe.Write(new byte[] { 0, 0, 0, 5, (byte)'<', (byte)'a', (byte)'/', (byte)'>', 1 }, 0, 9);
+                var header = new byte[4];
+                Assert.Equal(4, pipe.Read(header, 0, 4));
+                var body = new byte[header[2] << 8 | header[3]];
+                for (int read = 0, n = 1; read < body.Length && n > 0; read += n = pipe.Read(body, read, body.Length - read)) { }
+                Assert.Equal(LANRAVIA_PIPE_ERROR, LanraviaReply.CreateLanraviaReplyFromXmlString(Encoding.UTF8.GetString(body, 0, body.Length - 1).TrimStart('\uFEFF')).Result);
+
+                Assert.True(run.WaitForExit(60000));
+                // The connector has exited, so what it sent after that reply is all in the pipe: nothing.
+                Assert.Equal(-1, pipe.ReadByte());
+            }
         }
 
         [Fact]

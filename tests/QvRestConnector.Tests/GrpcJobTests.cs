@@ -30,7 +30,8 @@ namespace QvRestConnector.Tests
                     Assert.StartsWith("Serving gRPC", connector.StandardOutput.ReadLine());
                     var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
                     var client = new Connector.ConnectorClient(channel);
-                    var connection = new ConnectionInfo { ConnectionString = "url=" + source.Url };
+                    // Credentials in the connection string itself, as the connection dialog writes them.
+                    var connection = new ConnectionInfo { ConnectionString = "url=" + source.Url + ";userid=u;password=p" };
 
                     Assert.Equal(new MetaInfo { Name = "REST connector", Version = "1.0.0", Developer = "Garvovex" }, client.GetMetaInfo(new MetaInfoRequest()));
 
