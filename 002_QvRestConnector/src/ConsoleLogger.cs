@@ -29,12 +29,12 @@ public class ConsoleLogger : ILogger
 
 	private void WriteLine(string message)
 	{
-		// Logging failures, such as a locked file or a missing folder, are swallowed, and the
-		// console write is skipped along with the file write.
+		// Logging failures, such as a locked file or a missing folder, are swallowed. The console
+		// write comes first, so a failing file write does not lose the message there.
 		try
 		{
-			File.AppendAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "log.txt"), new[] { message });
 			Console.WriteLine(message);
+			File.AppendAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "log.txt"), new[] { message });
 		}
 		catch
 		{ }

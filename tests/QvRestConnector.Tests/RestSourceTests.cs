@@ -49,12 +49,13 @@ namespace QvRestConnector.Tests
         [Fact]
         public void ArrayDocumentIsRootTableAndUserIdSendsBasicAuth()
         {
-            using (var server = new JsonServer(@"[{""a"": 1}, {""b"": ""x"", ""a"": 2.5}, 3]"))
+            using (var server = new JsonServer(@"[{""a"": 1}, {""b"": ""x"", ""a"": 18446744073709551616}, 3]"))
             {
                 var table = Connect("url=" + server.Url + ";userid=u;password=p").MTables.Single();
 
                 Assert.Equal("root:a=real,b=text", Describe(table));
                 Assert.Equal(2, table.GetRows().Count());
+                Assert.Equal(1.8446744073709552E+19, Internal(table.GetRows().Last()[table["a"]], "Double"));
                 Assert.Equal("Basic dTpw", server.Authorization);
             }
         }
@@ -71,7 +72,7 @@ namespace QvRestConnector.Tests
                 {
                     var connection = server.CreateConnection();
                     connection.Init();
-                    connection.MParameters = LanraviaConnection.ParseConnectionString(connectionString + ";UserId=;Password=;");
+                    connection.MParameters = LanraviaConnection.ParseConnectionString(connectionString);
                     return server.HandleJsonRequest(method, userParameters, connection);
                 }
 

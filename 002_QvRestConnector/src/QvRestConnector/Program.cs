@@ -34,6 +34,7 @@ namespace QvRestConnector
     public class Program
     {
         private static List<MultiDictionary<string, string, string>> dummyArray;
+        private static Timer allocTimer, forceGCTimer;
 
         [STAThread]
         public static int Main(string[] args)
@@ -72,9 +73,8 @@ namespace QvRestConnector
 
                 container = containerBuilder.Build();
 
-                // The timers are held only as locals, so they can be collected once Main no longer
-                // uses them, which stops their callbacks.
-                Timer allocTimer,forceGCTimer;
+                // The timers are held in static fields, so they are not collected and their
+                // callbacks go on for the life of the process.
                 MemoryMangementTest(out allocTimer, out forceGCTimer);
 
                 // The first argument, if any, is passed through to the server; with no arguments
@@ -222,6 +222,12 @@ namespace QvRestConnector
                         // allocObjectsPerSecond objects to the list.
                         allocTimer = new Timer(stateInfo =>
                         {
+                            // A tick that comes while the previous one still runs is skipped, so only
+                            // one tick at a time adds to and clears the list and the counter.
+                            if (!Monitor.TryEnter(dummyArray))
+                            {
+                                return;
+                            }
                             try
                             {
                                 for (int i = 0; i < allocObjectsPerSecond; i++)
@@ -259,6 +265,10 @@ namespace QvRestConnector
                             catch (Exception ex)
                             {
                                 RestLogger.Error("Error allocating test memory blocks: " + ex.Message);
+                            }
+                            finally
+                            {
+                                Monitor.Exit(dummyArray);
                             }
                         },
                         state: null,

@@ -26,7 +26,8 @@ namespace Garvovex.Connectors.Rest
                     }
                     if (field.Type == LanraviaFieldType.LANRAVIA_IEEE_REAL)
                     {
-                        row[field] = value.Value<double>();
+                        // The explicit conversion also takes integers beyond 64 bits.
+                        row[field] = (double)value;
                     }
                     else
                     {
