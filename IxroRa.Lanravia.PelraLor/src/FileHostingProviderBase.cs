@@ -24,7 +24,7 @@ namespace IxroRa.Lanravia.PelraLor {
 		public abstract bool RequestDownloadJob(EngineCallContext engineCallContext, GrpcRawConnectionInfo rawConnectionInfo, String fileName, out Guid downloadJobId);
 		public abstract bool RequestUploadJob(EngineCallContext engineCallContext, GrpcRawConnectionInfo rawConnectionInfo, String fileName, out Guid uploadJobId);
 		public abstract void ReadByteRange(EngineCallContext engineCallContext, Guid downloadJobId, Byte[] buffer, Int32 startPosition, int bufferSize, out int bytesWritten);
-		public abstract void WriteByteRange(EngineCallContext engineCallContext, Guid duploadJobId, Byte[] buffer);
+		public abstract void WriteByteRange(EngineCallContext engineCallContext, Guid uploadJobId, Byte[] buffer);
 		public abstract bool JobComplete(Guid jobId, bool error, CancellationToken cancellationToken);
 		public abstract void DecrementDownloadActiveJob(bool cancel, bool error);
 		public abstract void DecrementUploadActiveJob(bool cancel, bool error);

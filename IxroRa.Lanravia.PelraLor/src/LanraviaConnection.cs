@@ -223,8 +223,8 @@ namespace IxroRa.Lanravia.PelraLor
 			parameterDictionary.Add(parameterName, parameterValue);
 		}
 
-		internal long Execute(string query, string dataPipeName, string extraParamters, Action<Exception> onError, Action clearMExecuteError, 
-			// Note: ConnectionString and ClearBuffer are not safe to ues as a connection might be recycled whilst execution.
+		internal long Execute(string query, string dataPipeName, string extraParameters, Action<Exception> onError, Action clearMExecuteError, 
+			// Note: ConnectionString and ClearBuffer are not safe to use as a connection might be recycled whilst execution.
 			EngineCallContext engineCallContext
 			)
 		{
@@ -249,7 +249,7 @@ namespace IxroRa.Lanravia.PelraLor
 
 				if ( query.StartsWith( "COLUMNS", StringComparison.InvariantCultureIgnoreCase ) )
 				{
-					Dictionary<string, string> parameterDictionary = ParseConnectionString(extraParamters ?? "", AddParameterDelegate);
+					Dictionary<string, string> parameterDictionary = ParseConnectionString(extraParameters ?? "", AddParameterDelegate);
 					TransmitColumnsList( dataPipe, parameterDictionary, onError, engineCallContext );
 					return streamDataSize;
 				}
@@ -480,7 +480,7 @@ namespace IxroRa.Lanravia.PelraLor
             return table.Fields;            
         }
 
-		private delegate void InternalExecuteDelegate(DataPipe d, LanraviaDataTable q, Action<Exception> e, Action a, EngineCallContext ecc);
+		private delegate void InternalExecuteDelegate(DataPipe dataPipe, LanraviaDataTable table, Action<Exception> onError, Action clearMExecuteError, EngineCallContext engineCallContext);
 
 		private void InternalExecuteCallback( IAsyncResult result )
 		{

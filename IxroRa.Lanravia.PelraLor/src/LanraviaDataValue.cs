@@ -52,14 +52,14 @@ namespace IxroRa.Lanravia.PelraLor
         {
             Text = value.ToString();
             Integer = value;
-            Double = (double)value;
+            Double = value;
             // Narrowing casts wrap silently. For example, 40000 becomes -25536 as a short.
             Short = (short)value;
             SByte = (sbyte)value;
             Long = value;
             if (value >= DateTime.MinValue.Ticks && value <= DateTime.MaxValue.Ticks)
             {
-                DateTime = new DateTime((long)value);
+                DateTime = new DateTime(value);
             }
         }
 
@@ -67,13 +67,13 @@ namespace IxroRa.Lanravia.PelraLor
         {
             Text = value.ToString();
             Integer = value;
-            Double = (double)value;
+            Double = value;
             Short = value;
             Long = value;
             SByte = (sbyte)value;
             if (value >= DateTime.MinValue.Ticks && value <= DateTime.MaxValue.Ticks)
             {
-                DateTime = new DateTime((long)value);
+                DateTime = new DateTime(value);
             }
         }
 
@@ -82,7 +82,7 @@ namespace IxroRa.Lanravia.PelraLor
             Text = value.ToString();
             // Narrowing casts can wrap. For example, 4294967297 becomes 1 as an int.
             Integer = (int)value;            
-            Double = (double) value;            
+            Double = value;            
             Short = (short) value;
             Long = value;
             SByte = (sbyte) value;
@@ -102,7 +102,7 @@ namespace IxroRa.Lanravia.PelraLor
             SByte = value;
             if (value >= DateTime.MinValue.Ticks && value <= DateTime.MaxValue.Ticks)
             {
-                DateTime = new DateTime((long)value);
+                DateTime = new DateTime(value);
             }
         }
 

@@ -269,10 +269,10 @@ namespace IxroRa.Lanravia.PelraLor
             // Only the stripped statement is logged, so credentials never reach the log.
             if (request.Parameters.Length > 0 && !string.IsNullOrEmpty(request.Parameters[0]))
             {
-                string connectConnumUserIdPassword = StripConnectStatement(request.Parameters[0]);
-                if (!string.IsNullOrEmpty(connectConnumUserIdPassword))
+                string strippedConnectStatement = StripConnectStatement(request.Parameters[0]);
+                if (!string.IsNullOrEmpty(strippedConnectStatement))
                 {
-                    LanraviaLogger.Debug(string.Format("HandleConnect(connection statement (excl. UserId and Password):{0})", connectConnumUserIdPassword), engineCallContext);
+                    LanraviaLogger.Debug(string.Format("HandleConnect(connection statement (excl. UserId and Password):{0})", strippedConnectStatement), engineCallContext);
                 }
             }
 
