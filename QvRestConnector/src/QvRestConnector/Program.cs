@@ -62,8 +62,8 @@ namespace QvRestConnector
                 containerBuilder.Register(c => container).As<IContainer>().SingleInstance();
 
                 // The container is still null here; the IContainer registration above reads the
-                // captured variable lazily, so it only yields the built container once line 105
-                // has assigned it.
+                // captured variable lazily, so it only yields the built container once
+                // containerBuilder.Build() below has assigned it.
                 Configure(containerBuilder, container);
 
                 //This line determines the Autofac resolution behaviour. It registers an AnyConcrete..., which will
@@ -75,7 +75,7 @@ namespace QvRestConnector
 
                 // The timers are held in static fields, so they are not collected and their
                 // callbacks go on for the life of the process.
-                MemoryMangementTest(out allocTimer, out forceGCTimer);
+                MemoryManagementTest(out allocTimer, out forceGCTimer);
 
                 // The first argument, if any, is passed through to the server; with no arguments
                 // it is null.
@@ -112,7 +112,7 @@ namespace QvRestConnector
             // Must exist before the GetLogger calls below, which look the repository up by name.
             LogManager.CreateRepository(repoName);
 
-            // Create loggers that are linked to our repository to avoid overwriting of Gobals.Properties.
+            // Create loggers that are linked to our repository to avoid overwriting of GlobalContext.Properties.
             ILog loggerLanravia = LogManager.GetLogger(repoName, "LANRAVIA");
             ILog loggerSdk = LogManager.GetLogger(repoName, "SDK");
             ILog loggerRest = LogManager.GetLogger(repoName, "RST");
@@ -147,10 +147,10 @@ namespace QvRestConnector
             // The resource name must match the embedded resource exactly; otherwise the stream is
             // null when it reaches the factory.
             var resource = Assembly.GetAssembly(typeof(RestConnectorSourceConnection)).GetManifestResourceStream("Garvovex.Connectors.Rest.ConnectorMetadata.xml");
-            var metaStrean = ConnectorMetadataFactory.Create(resource);
+            var connectorMetadata = ConnectorMetadataFactory.Create(resource);
             // Registered under a key, so consumers must ask for it by the "ConnectorMetadata" key;
             // WithAttributeFiltering on the types below lets their constructors do that.
-            containerBuilder.RegisterInstance(metaStrean).Keyed<ConnectorMetadata>("ConnectorMetadata");
+            containerBuilder.RegisterInstance(connectorMetadata).Keyed<ConnectorMetadata>("ConnectorMetadata");
             containerBuilder.RegisterType<ConnectorMetadataService>().As<IConnectorMetadataService>().WithAttributeFiltering().InstancePerLifetimeScope();
             containerBuilder.RegisterType<RestConnectorSourceConnection>().As<ISourceConnection>();
             containerBuilder.RegisterType<Server>();
@@ -195,7 +195,7 @@ namespace QvRestConnector
         /// non-positive values start no timer; an unparsable value is logged by the outer catch and
         /// also skips every later step.
         /// </summary>
-        static void MemoryMangementTest(out Timer allocTimer, out Timer gcTimer)
+        static void MemoryManagementTest(out Timer allocTimer, out Timer gcTimer)
         {
             long allocTimerCount = 0;
             dummyArray = null;
@@ -242,7 +242,7 @@ namespace QvRestConnector
                                 // This is working set divided by managed heap size, so it usually
                                 // exceeds 100; with a working set of 200,000,000 and a heap of
                                 // 50,000,000 it logs 400.00%.
-                                var percentUsed = (((double)workingSet) / ((double)totalMem)) * 100.0;
+                                var percentUsed = (double)workingSet / totalMem * 100.0;
                                 allocTimerCount++;
                                 RestLogger.Info("####################################################");
                                 RestLogger.Info("allocation # " + allocTimerCount);
